@@ -597,7 +597,7 @@ namespace MimeVo
             if (args.Length != 0)
             {
                 // we want either a DEVCON command line or the standard file selection dialog.  But not both.
-                if (lblPort.Text.Contains("--No COM--"))  // if there no FIX plugged in.
+                if (FindComPort().Contains("--No COM--"))  // if there no FIX plugged in.
                 {
                     System.Environment.ExitCode = NO_COMM_FOUND;  // no fixes attached
                     // Environment.Exit ends the process here, so no later code runs.
@@ -796,6 +796,7 @@ namespace MimeVo
             Byte[] TestChar = new byte[2];
             Byte[] ConnectChar = new byte[3];
             
+            if (_Port != null && _Port.IsOpen) _Port.Close();  // the port of an earlier probe
             _Port = new SerialPort();
 
             //What is being sent is "*?", the expected reply is "D2A"
@@ -813,6 +814,9 @@ namespace MimeVo
 
                     _Port.StopBits = StopBits.Two;
                     _Port.WriteTimeout = 1000;
+                    // A port that sends nothing back throws out of ReadExisting (Mono waits for a
+                    // byte there) and is closed in the catch.
+                    _Port.ReadTimeout = 1000;
                     _Port.DataBits = 8;
                     _Port.PortName = comport;
                     _Port.BaudRate = 57600;
@@ -820,7 +824,7 @@ namespace MimeVo
                     _Port.Open();
                     // Whatever was waiting on the port is discarded so the reply to "*?" is not
                     // mixed with older bytes.
-                    USBtest = _Port.ReadExisting();  // clear buffer
+                    _Port.DiscardInBuffer();  // clear buffer
 
                     _Port.Write(TestChar, 0, TestChar.Length);
 
@@ -1507,6 +1511,7 @@ namespace MimeVo
 
         private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.Button btnProgram;
+        private System.Windows.Forms.Button btnMassErase;
         private System.Windows.Forms.OpenFileDialog dlgOpenFile;
         private System.Windows.Forms.GroupBox groupBox1;
         private System.Windows.Forms.Label label2;
@@ -1530,6 +1535,7 @@ namespace MimeVo
         private void InitializeComponent()
         {
             this.btnProgram = new System.Windows.Forms.Button();
+            this.btnMassErase = new System.Windows.Forms.Button();
             this.Progress = new System.Windows.Forms.ProgressBar();
             this.lblMessage = new System.Windows.Forms.Label();
             this.dlgOpenFile = new System.Windows.Forms.OpenFileDialog();
@@ -1562,6 +1568,17 @@ namespace MimeVo
             this.btnProgram.Text = "Program";
             this.btnProgram.UseVisualStyleBackColor = true;
             this.btnProgram.Click += new System.EventHandler(this.btnProgram_Click);
+            // 
+            // btnMassErase
+            // 
+            this.btnMassErase.Location = new System.Drawing.Point(158, 172);
+            this.btnMassErase.Margin = new System.Windows.Forms.Padding(4);
+            this.btnMassErase.Name = "btnMassErase";
+            this.btnMassErase.Size = new System.Drawing.Size(211, 38);
+            this.btnMassErase.TabIndex = 11;
+            this.btnMassErase.Text = "Mass Erase";
+            this.btnMassErase.UseVisualStyleBackColor = true;
+            this.btnMassErase.Click += new System.EventHandler(this.btnMassErase_Click);
             // 
             // Progress
             // 
@@ -1737,7 +1754,8 @@ namespace MimeVo
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(8F, 16F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.ClientSize = new System.Drawing.Size(839, 175);
+            this.ClientSize = new System.Drawing.Size(839, 220);
+            this.Controls.Add(this.btnMassErase);
             this.Controls.Add(this.label5);
             this.Controls.Add(this.label4);
             this.Controls.Add(this.btnDSPStatus);

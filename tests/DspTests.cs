@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace MimeVo.Tests
+{
+    // These reach the serial port, so they run only through stubs/unit.sh (see README).
+    public class DspTests
+    {
+        // The stand-in's line for the last program that it took, from UNIT_LOG (stubs/unit.sh).
+        internal static string Took()
+        {
+            return File.ReadAllLines(Environment.GetEnvironmentVariable("UNIT_LOG")).Last(line => line.StartsWith("program:"));
+        }
+
+        static int ProgramAsTheFormDoes(string extension, params string[] lines)
+        {
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + extension);
+            File.WriteAllLines(file, lines);
+            using (MainForm form = new MainForm())
+            {
+                form.InputFile = file;  // as DAELoad does
+                return form.eraseProgramVerify();
+            }
+        }
+
+        [Fact]
+        public void ProgramsTheWordsOfADspFile()
+        {
+            Assert.Equal(0, ProgramAsTheFormDoes(".dsp", "// DSP program", "\"000001\",", "  \"0AF080\",  ", "not a word", "\"12\",", "\"0A0001\"", "\"FFFFFF\","));
+            Assert.Equal("program: 3 words, sum 0AF080", Took());
+        }
+
+        [Fact]
+        public void HexFileKeepsEveryLineButCommentsAndBlanks()
+        {
+            Assert.Equal(0, ProgramAsTheFormDoes(".hex", "// hex words", "000001", "", "  0AF080", "// skip", "FFFFFF", "123456"));
+            Assert.Equal("program: 4 words, sum 1D24D6", Took());
+        }
+    }
+}
