@@ -9,6 +9,7 @@ namespace MimeVo.Tests
     {
         static int Run(string argument)
         {
+            DspTests.UnitLog();
             ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + typeof(MainForm).Assembly.Location + "\" \"" + argument + "\"") { UseShellExecute = false };
             using (Process process = Process.Start(start))
             {

@@ -8,14 +8,21 @@ namespace MimeVo.Tests
     // These reach the serial port, so they run only through stubs/unit.sh (see README).
     public class DspTests
     {
-        // The stand-in's line for the last program that it took, from UNIT_LOG (stubs/unit.sh).
+        // Set by stubs/unit.sh, which hides this machine's console behind the stand-in's port.
+        internal static string UnitLog()
+        {
+            return Environment.GetEnvironmentVariable("UNIT_LOG") ?? throw new InvalidOperationException("Run the tests through stubs/unit.sh");
+        }
+
+        // The stand-in's line for the last program that it took.
         internal static string Took()
         {
-            return File.ReadAllLines(Environment.GetEnvironmentVariable("UNIT_LOG")).Last(line => line.StartsWith("program:"));
+            return File.ReadAllLines(UnitLog()).Last(line => line.StartsWith("program:"));
         }
 
         static int ProgramAsTheFormDoes(string extension, params string[] lines)
         {
+            UnitLog();
             string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + extension);
             File.WriteAllLines(file, lines);
             using (MainForm form = new MainForm())
