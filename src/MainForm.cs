@@ -980,6 +980,11 @@ namespace MimeVo
             }
             AddText("PC calculated csum = " + Convert.ToString((Int32)checksum_FromPC, 16).ToUpper().PadLeft(6, '0'));
             AddText("DSP calculated csum = " + Convert.ToString((Int32)checksum_FromDAE, 16).ToUpper().PadLeft(6, '0'));
+            if (checksum_FromDAE != checksum_FromPC)
+            {
+                AddText("Checksums differ");
+                return false;
+            }
             // After the checksum word, a second three-byte read must be exactly "ok!". This is an
             // equality test, not the Contains test used in WaitForResponse.
             if (!Instance.GetWord((byte)Instance.BootAdd, 0x0, out result))

@@ -2,7 +2,8 @@
 // it from stubs/unit.sh on one end of a socat pty pair, the program's port being the other end. It
 // answers the bridge's commands as MainForm sends them and prints what it took (word count,
 // 24-bit sum) so that a run can be checked. A command whose letter stands in UNIT_IGNORE is not
-// carried out, for a unit that misses a step; what then comes out of order is not answered.
+// carried out, for a unit that misses a step; what then comes out of order is not answered. With
+// UNIT_FLIP=n the line flips the low bit of the n-th word after each "*x", as a noisy line would.
 // Usage: mono DspUnit.exe <its end of the pty> <file made once it listens>
 using System;
 using System.Collections.Generic;
@@ -18,6 +19,7 @@ class DspUnit
         FileStream input = new FileStream(args[0], FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
         FileStream output = new FileStream(args[0], FileMode.Open, FileAccess.Write, FileShare.ReadWrite);
         string ignore = Environment.GetEnvironmentVariable("UNIT_IGNORE") ?? "";
+        int flip = int.Parse(Environment.GetEnvironmentVariable("UNIT_FLIP") ?? "0");
         bool bootMode = false, addressed = false;
         int stage = -1;  // -1 running its program; after a reset in boot mode 0, 1 once booted
         List<uint> words = new List<uint>();
@@ -54,7 +56,7 @@ class DspUnit
                     words.Clear();
                     break;
                 case 'y':
-                    words.Add((uint)(arg[0] << 16 | arg[1] << 8 | arg[2]));
+                    words.Add((uint)(arg[0] << 16 | arg[1] << 8 | arg[2]) ^ (words.Count + 1 == flip ? 1u : 0u));
                     break;
                 case 'z':
                     if (addressed && stage == 0)

@@ -4,7 +4,7 @@
 # bind-mounted over /dev/ttyS0 (this machine's console, which nothing may open) in a private mount
 # namespace, with stubs/ptyioctl.c preloaded. With --none, /dev/null stands there: no unit attached.
 # The stand-in's lines go to the screen and to the file UNIT_LOG (exported to the command).
-# MIMEVO_FLASH (the micro's flash file, see stubs/DfuDevice.cs) and UNIT_IGNORE pass through.
+# MIMEVO_FLASH (the micro's flash file, see stubs/DfuDevice.cs), UNIT_IGNORE and UNIT_FLIP pass through.
 # Usage: stubs/unit.sh [--none] command [args...]
 set -e
 stubs=$(cd "$(dirname "$0")" && pwd)
