@@ -1337,6 +1337,7 @@ namespace MimeVo
         {
             try
             {
+                firmwareUpdate.OnFirmwareUpdateProgress -= FirmwareUpdateProgressHandler;  // once, however many clicks
                 firmwareUpdate.OnFirmwareUpdateProgress += FirmwareUpdateProgressHandler;
 
                 if (DialogResult.OK == dlgOpenFile.ShowDialog())
