@@ -33,7 +33,7 @@ namespace MimeVo
         /// </summary>
         int BootAdd =0x88;
         public string[] firmware ;
-        bool CommandlIne = true;
+        bool CommandLine = true;
         const UInt16 ValriVexVID = 0x2BD4;
         const UInt16 FiX82PID = 0xE2;
         const UInt16 TwK88PID = 0xE3;
@@ -609,7 +609,7 @@ namespace MimeVo
                 {
                     InputFile = InputFile.Substring(5);
                     dlgOpenFile.FileName = InputFile;
-                    CommandlIne = true;
+                    CommandLine = true;
                     int rc = eraseProgramVerify();
                     System.Environment.ExitCode = rc;
                     System.Environment.Exit(rc);
@@ -921,7 +921,7 @@ namespace MimeVo
             else
                 AddText("Erase Complete!");
 
-            if (!CommandlIne)
+            if (!CommandLine)
                 GetBootFileName();
 
             Progress.Value = 15;
