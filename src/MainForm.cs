@@ -719,9 +719,9 @@ namespace MimeVo
                 // three-word header of 0, the word count and 0 precedes the words themselves.
                 Instance.Star_x((byte)BootAdd, 0);
 
-                Instance.Star_y((uint)0x00);
+                Instance.Star_y(0);
                 Instance.Star_y((uint)firmware.Length);
-                Instance.Star_y((uint)0x00);
+                Instance.Star_y(0);
                 for (int i = 0; i < firmware.Length; i++)
                 {
                     if (!Instance.Star_y(firmware[i]))
@@ -874,8 +874,7 @@ namespace MimeVo
 
         public static byte[] StrToByteArray(string str)
         {
-            System.Text.UTF8Encoding encoding = new System.Text.UTF8Encoding();
-            return encoding.GetBytes(str);
+            return new UTF8Encoding().GetBytes(str);
 
         }
         /// <summary>
@@ -1367,8 +1366,7 @@ namespace MimeVo
                         {
                             // This is reached when the file version, compared as a number, is
                             // equal to or older than the unit's version, so the user must confirm.
-                            DialogResult ditry_duck = MessageBox.Show("Continue?", "Hardware Already contains the same or newer version", MessageBoxButtons.YesNo);
-                            if (ditry_duck == DialogResult.Yes)
+                            if (MessageBox.Show("Continue?", "Hardware Already contains the same or newer version", MessageBoxButtons.YesNo) == DialogResult.Yes)
                             {
                                 MainForm.Instance.firmwareUpdate.UpdateFirmware(dlgOpenFile.FileName, false);
                                 // Progress reaching 100 is the only exit from this loop.
