@@ -1148,16 +1148,16 @@ namespace MimeVo
             // false.
             if (DataWord.Length < 3)
                 return false;
-            uint rxedBytes = Convert.ToUInt32(DataWord, 16);
+            uint wordValue = Convert.ToUInt32(DataWord, 16);
             //What is being sent is "*y"
             try
             {
                 CmdByte[0] = (byte)'*';
                 CmdByte[1] = (byte)'y';
                 // For example, "0AF080" is sent as 0x0A, 0xF0, 0x80 after "*y".
-                CmdByte[2] = (byte)((rxedBytes >> 16) & 0xff);
-                CmdByte[3] = (byte)((rxedBytes >> 8) & 0xff);
-                CmdByte[4] = (byte)((rxedBytes) & 0xff);
+                CmdByte[2] = (byte)((wordValue >> 16) & 0xff);
+                CmdByte[3] = (byte)((wordValue >> 8) & 0xff);
+                CmdByte[4] = (byte)(wordValue & 0xff);
                 _Port.Write(CmdByte, 0, CmdByte.Length);
             }
 
@@ -1352,7 +1352,7 @@ namespace MimeVo
                     // as a message.
                     bool updateCorrectSoftware = Convert.ToUInt32(txtModel.Text, 16) == 0xFFFFFFFF;     //"Full" selection - update regardless of detected PID
                     updateCorrectSoftware |= (vid == deviceVID && pid == devicePID); //update if correct PID
-                    // Backup creteria
+                    // Backup criteria
                     updateCorrectSoftware |= ((deviceVID == ValriVexVID && devicePID == FiX82PID) && Path.GetFileName(dlgOpenFile.FileName).StartsWith("FiX_82_"));
                     updateCorrectSoftware |= ((deviceVID == ValriVexVID && devicePID == TwK88PID) && Path.GetFileName(dlgOpenFile.FileName).StartsWith("TwK_88_"));
                     updateCorrectSoftware |= ((deviceVID == ValriVexVID && devicePID == TwKD8PID) && Path.GetFileName(dlgOpenFile.FileName).StartsWith("TwK_D8_"));
