@@ -874,7 +874,7 @@ namespace MimeVo
 
         public static byte[] StrToByteArray(string str)
         {
-            return new UTF8Encoding().GetBytes(str);
+            return Encoding.UTF8.GetBytes(str);
 
         }
         /// <summary>
